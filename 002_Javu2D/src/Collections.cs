@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+namespace Javu2D {
+    public delegate void CollectionOperation<T> ( T item );
+    /// <summary>
+    /// Keeps items in order in Item and by id in ItemMap; both must be kept in step by every add
+    /// and remove.
+    /// </summary>
+    public class JavuCollection<T> where T : class {
+        public List<T> Item = new List<T> ();
+        public Dictionary<string, T> ItemMap = new Dictionary<string,T> ();
+        /// <summary>
+        /// Throws on an empty collection; callers check HasItems first.
+        /// </summary>
+        public T Last {
+            get {
+                return Item [Item.Count - 1];
+            }
+        }
+        public T First {
+            get {
+                return Item [0];
+            }
+        }
+        public T Remove ( string id ) {
+            T item = ItemMap [id];
+            ItemMap.Remove ( id );
+            Item.Remove ( item );
+            return item;
+        }
+        /// <summary>
+        /// Removes the item from the list by index, then drops only the first map key holding an
+        /// equal item; returning inside the loop avoids changing the key collection while it is
+        /// enumerated.
+        /// </summary>
+        public T Remove ( int index ) {
+            T item = Item [index];
+            Item.Remove ( item );
+            foreach ( string id in ItemMap.Keys ) {
+                T loop = ItemMap [id];
+                if ( loop.Equals ( item ) ) {
+                    ItemMap.Remove ( id );
+                    return item;
+                }
+            }
+            return item;
+        }
+        public bool HasItems {
+            get {
+                return Item.Count > 0 ? true : false;
+            }
+        }
+        public void ForEach ( CollectionOperation<T> op ) {
+            Item.ForEach ( item => op ( item ) );
+        }
+        /// <summary>
+        /// Starts one thread per item and returns without waiting, so op runs concurrently and must
+        /// tolerate that.
+        /// </summary>
+        public void ForEachMT ( CollectionOperation<T> op, ThreadPriority priority = ThreadPriority.BelowNormal ) {
+            Item.ForEach ( item => {
+                Thread t = new Thread ( () => op ( item ) );
+                t.Priority = priority;
+                t.Start ();
+            }
+                                                    );
+        }
+        public bool Contains ( T item ) {
+            return ItemMap.ContainsValue ( item );
+        }
+        public bool Contains ( string id ) {
+            return ItemMap.ContainsKey ( id );
+        }
+        /// <summary>
+        /// Default ids are Count+1 after insertion, so two items pushed with the default id can
+        /// collide and ItemMap.Add throws on a duplicate key.
+        /// </summary>
+        public void PushFirst ( T item, string id = "none" ) {
+            if ( Item.Count == 0 ) Item.Add ( item );
+            else Item.Insert ( 0, item );
+            if ( id == "none" ) id = ( Item.Count + 1 ).ToString ();
+            ItemMap.Add ( id, item );
+        }
+        public void PushLast ( T item, string id = "none" ) {
+            Item.Add ( item );
+            if ( id == "none" ) id = ( Item.Count + 1 ).ToString ();
+            ItemMap.Add ( id, item );
+        }
+        /// <summary>
+        /// Removes only from the list; the item's map entry stays behind, so Contains still finds
+        /// it.
+        /// </summary>
+        public T PopFirst () {
+            T item = Item [0];
+            Item.RemoveRange ( 0, 1 );
+            return item;
+        }
+        public T PopLast () {
+            T item = Item [Item.Count - 1];
+            Item.RemoveRange ( Item.Count - 1, 1 );
+            return item;
+        }
+        public T PopID ( string id ) {
+            T item = ItemMap [id];
+            ItemMap.Remove ( id );
+            Item.Remove ( item );
+            return item;
+        }
+    }
+}
