@@ -21,7 +21,7 @@ namespace Javu2D {
         /// size.
         /// </summary>
         public JavuGpuBuffer ( T[] data ) {
-            Buffer = new ComputeBuffer<T> ( Compute.Context, ComputeMemoryFlags.ReadWrite | ComputeMemoryFlags.AllocateHostPointer, data );
+            Buffer = new ComputeBuffer<T> ( Compute.Context, ComputeMemoryFlags.ReadWrite | ComputeMemoryFlags.AllocateHostPointer | ComputeMemoryFlags.CopyHostPointer, data );
         }
         public JavuGpuBuffer () {
 

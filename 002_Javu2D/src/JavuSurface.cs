@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using OpenTK.Graphics;
+using OpenTK.Graphics.OpenGL;
 using OpenTK;
 using Cloo;
 namespace Javu2D {
@@ -131,9 +132,9 @@ namespace Javu2D {
         /// covering W x H in the orthographic projection set in OnLoad.
         /// </summary>
         public void Blit () {
-            // Non-blocking read; the conversion below relies on the queue having finished, which
-            // Cls does with Finish.
+            // Non-blocking read; Finish waits for it to land before the conversion below.
             DownloadImage ();
+            Compute.Queue.Finish ();
             GL.Enable ( EnableCap.Texture2D );
             GL.BindTexture ( TextureTarget.Texture2D, Texture );
             UpdateTextureImage ( ( int ) W, ( int ) H );

@@ -7,6 +7,7 @@ using Javu2D;
 
 namespace Javu2DExamples {
 	public class JavuExamples : JavuGameList {
+		public static JavuExamples List;
 		public JavuExamples() {
 			Console.WriteLine("Registering demos.");
 			// Order of PushLast calls sets the order demos appear in the list.

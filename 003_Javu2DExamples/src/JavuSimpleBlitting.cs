@@ -15,9 +15,7 @@ namespace Javu2DExamples {
 		}
 
 		public override void GameStarted() {
-			// The red channel is given as 255 while alpha is 1, so colour components are not all
-			// on the same scale.
-			JavuDraw.SetClsColor( new Vector4( 255f, 0, 0, 1 ) );
+			JavuDraw.SetClsColor( new Vector4( 1f, 0, 0, 1 ) );
 		}
 		public override void GameUpdate() { }
 		public override void GameRender() {
