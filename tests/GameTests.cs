@@ -41,5 +41,32 @@ namespace Javu2D.Tests {
         Assert.Equal ( 3, probe.Renders );
       }
     }
+    [Fact]
+    public void RectFillsOnlyItsClippedAreaOverTheClearColour () {
+      Vector4 clear = new Vector4 ( 0, 0, 1, 1 ), col = new Vector4 ( 0, 1, 0, 1 );
+      Vector4[] pixels = null;
+      byte[] shown = null;
+      using ( JavuGame game = new JavuGame () ) {
+        Probe probe = new Probe ();
+        probe.Render = frame => {
+          JavuDraw.SetClsColor ( clear );
+          JavuDraw.Cls ();
+          JavuDraw.SetCol ( col );
+          JavuDraw.Rect ( 10, 20, 30, 40 );
+          // Past the right and the left edge: clipped, not wrapped onto the next or last row.
+          JavuDraw.Rect ( JavuGame.W - 5, 100, 20, 1 );
+          JavuDraw.Rect ( -5, 200, 10, 1 );
+          JavuFrameBuffer fb = JavuDraw.FB;
+          pixels = new[] { fb.GetPixel ( 10, 20, true ), fb.GetPixel ( 39, 59, true ), fb.GetPixel ( 9, 20, true ), fb.GetPixel ( 40, 59, true ), fb.GetPixel ( 39, 60, true ),
+            fb.GetPixel ( 799, 100, true ), fb.GetPixel ( 0, 101, true ), fb.GetPixel ( 4, 200, true ), fb.GetPixel ( 799, 199, true ), fb.GetPixel ( 5, 200, true ) };
+          fb.Blit ();
+          shown = WindowPixel ( 20, 600 - 1 - 30 );
+          game.Exit ();
+        };
+        Run ( game.StartGame, probe );
+      }
+      Assert.Equal ( new[] { col, col, clear, clear, clear, col, clear, col, clear, clear }, pixels );
+      Assert.Equal ( new byte[] { 0, 255, 0, 255 }, shown );
+    }
   }
 }

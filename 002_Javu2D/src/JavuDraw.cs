@@ -12,8 +12,22 @@ namespace Javu2D {
     public static Vector4 col;
     public static JavuGpuBuffer<float> ClsCol;
     public static JavuGpuBuffer<float> Col;
+    /// <summary>
+    /// Fills the part of the rectangle that lies inside the frame buffer with the colour set by
+    /// SetCol, in Cls's way.
+    /// </summary>
     public static void Rect ( float x, float y, float w, float h ) {
-      
+      kBlitRect.SetMemoryArgument ( 0, FB.Buffer );
+      kBlitRect.SetValueArgument ( 1, ( int ) FB.W );
+      kBlitRect.SetValueArgument ( 2, ( int ) FB.H );
+      kBlitRect.SetValueArgument ( 3, ( int ) x );
+      kBlitRect.SetValueArgument ( 4, ( int ) y );
+      kBlitRect.SetValueArgument ( 5, ( int ) w );
+      kBlitRect.SetValueArgument ( 6, ( int ) h );
+      kBlitRect.SetMemoryArgument ( 7, Col.Buffer );
+      Compute.Queue.Execute ( kBlitRect, null, new long[] { 1 }, null, new ComputeEventList () );
+      FB.NeedsUpload = true;
+      Compute.Queue.Finish();
     }
     public static void Init () {
       // Uses the static window size, so W and H must be set before Init.
