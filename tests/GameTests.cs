@@ -68,5 +68,23 @@ namespace Javu2D.Tests {
       Assert.Equal ( new[] { col, col, clear, clear, clear, col, clear, col, clear, clear }, pixels );
       Assert.Equal ( new byte[] { 0, 255, 0, 255 }, shown );
     }
+    [Fact]
+    public void OnlyTheTopStateRunsAndClosingUnloadsEveryState () {
+      Probe a = new Probe (), b = new Probe (), c = new Probe ();
+      int aUpdatesUnderB = -1;
+      using ( JavuGame game = new JavuGame () ) {
+        a.Render = frame => JavuGame.PushState ( frame == 1 ? b : c );
+        b.Render = frame => {
+          if ( frame == 1 ) aUpdatesUnderB = a.Updates;
+          if ( frame == 3 && a.Updates == aUpdatesUnderB ) JavuGame.PopState ();
+        };
+        c.Render = frame => { if ( frame == 2 ) game.Exit (); };
+        Run ( game.StartGame, a );
+      }
+      Assert.Equal ( new[] { 1, 1, 2, 1 }, new[] { a.Loads, a.Unloads, a.Renders, b.Unloads } );
+      Assert.Equal ( new[] { 3, 1, 2, 1 }, new[] { b.Renders, c.Loads, c.Renders, c.Unloads } );
+      Assert.True ( b.Updates > 0 && c.Updates > 0 );
+      Assert.ThrowsAny<System.ArgumentOutOfRangeException> ( () => JavuGame.PopState () );
+    }
   }
 }

@@ -73,33 +73,30 @@ namespace Javu2D {
             return ItemMap.ContainsKey ( id );
         }
         /// <summary>
-        /// Default ids are Count+1 after insertion, so two items pushed with the default id can
-        /// collide and ItemMap.Add throws on a duplicate key.
+        /// Default ids count up from Count+1 after insertion to the first one not taken; a given id
+        /// that is taken makes ItemMap.Add throw.
         /// </summary>
         public void PushFirst ( T item, string id = "none" ) {
             if ( Item.Count == 0 ) Item.Add ( item );
             else Item.Insert ( 0, item );
-            if ( id == "none" ) id = ( Item.Count + 1 ).ToString ();
+            if ( id == "none" ) id = DefaultId ();
             ItemMap.Add ( id, item );
         }
         public void PushLast ( T item, string id = "none" ) {
             Item.Add ( item );
-            if ( id == "none" ) id = ( Item.Count + 1 ).ToString ();
+            if ( id == "none" ) id = DefaultId ();
             ItemMap.Add ( id, item );
         }
-        /// <summary>
-        /// Removes only from the list; the item's map entry stays behind, so Contains still finds
-        /// it.
-        /// </summary>
+        string DefaultId () {
+            int n = Item.Count + 1;
+            while ( ItemMap.ContainsKey ( n.ToString () ) ) n++;
+            return n.ToString ();
+        }
         public T PopFirst () {
-            T item = Item [0];
-            Item.RemoveRange ( 0, 1 );
-            return item;
+            return Remove ( 0 );
         }
         public T PopLast () {
-            T item = Item [Item.Count - 1];
-            Item.RemoveRange ( Item.Count - 1, 1 );
-            return item;
+            return Remove ( Item.Count - 1 );
         }
         public T PopID ( string id ) {
             T item = ItemMap [id];
