@@ -86,5 +86,23 @@ namespace Javu2D.Tests {
       Assert.True ( b.Updates > 0 && c.Updates > 0 );
       Assert.ThrowsAny<System.ArgumentOutOfRangeException> ( () => JavuGame.PopState () );
     }
+    [Fact]
+    public void TheDemoListRunsTheChosenDemoInItsOwnWindow () {
+      JavuExamples list = JavuExamples.List;
+      Assert.Equal ( new JavuGame[] { list.ItemMap ["Simple Blitting"], list.ItemMap ["Simple Lighting"] }, list.Item );
+      Assert.IsType<JavuSimpleBlitting> ( list.Item [0] );
+      Assert.IsType<JavuSimpleLighting> ( list.Item [1] );
+      bool own = false;
+      byte[] pixel = null;
+      Probe probe = new Probe ();
+      probe.Render = frame => {
+        own = list.Item [0].Context.IsCurrent;
+        pixel = WindowPixel ( 400, 300 );
+        if ( frame == 2 ) list.Item [0].Exit ();
+      };
+      Run ( () => list.RunExample ( "Simple Blitting" ), probe );
+      Assert.True ( own );
+      Assert.Equal ( new byte[] { 255, 0, 0, 255 }, pixel );
+    }
   }
 }

@@ -56,6 +56,8 @@ namespace Javu2D {
         /// after which every state is unloaded and both collections cleared.
         /// </summary>
         public void StartGame () {
+            // The window made last holds the current GL context; draw in this game's own.
+            MakeCurrent ();
             Console.WriteLine ( "Initializing Javu Draw module." );
             Compute.Init ();
             JavuDraw.Init ();
