@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Threading;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 using Javu2D;
@@ -103,6 +105,19 @@ namespace Javu2D.Tests {
       Run ( () => list.RunExample ( "Simple Blitting" ), probe );
       Assert.True ( own );
       Assert.Equal ( new byte[] { 255, 0, 0, 255 }, pixel );
+    }
+    [Fact]
+    public void TransientStateUpdatesOnItsOwnThreadUntilStopped () {
+      Probe probe = new Probe ();
+      JavuGame.StartTransient ( "t", probe, 1 );
+      Assert.True ( SpinWait.SpinUntil ( () => probe.Updates >= 3, 5000 ) );
+      Assert.Equal ( 1, probe.Loads );
+      JavuGame.StopTransient ( "t" );
+      Assert.True ( SpinWait.SpinUntil ( () => probe.Unloads == 1, 5000 ) );
+      int updates = probe.Updates;
+      Thread.Sleep ( 50 );
+      Assert.Equal ( updates, probe.Updates );
+      Assert.Throws<KeyNotFoundException> ( () => JavuGame.StopTransient ( "t" ) );
     }
   }
 }
