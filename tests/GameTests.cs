@@ -72,8 +72,9 @@ namespace Javu2D.Tests {
     }
     [Fact]
     public void OnlyTheTopStateRunsAndClosingUnloadsEveryState () {
-      Probe a = new Probe (), b = new Probe (), c = new Probe ();
+      Probe a = new Probe (), b = new Probe (), c = new Probe (), t = new Probe ();
       int aUpdatesUnderB = -1;
+      JavuGame.StartTransient ( "closing", t, 1 );
       using ( JavuGame game = new JavuGame () ) {
         a.Render = frame => JavuGame.PushState ( frame == 1 ? b : c );
         b.Render = frame => {
@@ -86,6 +87,7 @@ namespace Javu2D.Tests {
       Assert.Equal ( new[] { 1, 1, 2, 1 }, new[] { a.Loads, a.Unloads, a.Renders, b.Unloads } );
       Assert.Equal ( new[] { 3, 1, 2, 1 }, new[] { b.Renders, c.Loads, c.Renders, c.Unloads } );
       Assert.True ( b.Updates > 0 && c.Updates > 0 );
+      Assert.True ( SpinWait.SpinUntil ( () => t.Unloads == 1, 5000 ) );
       Assert.ThrowsAny<System.ArgumentOutOfRangeException> ( () => JavuGame.PopState () );
     }
     [Fact]

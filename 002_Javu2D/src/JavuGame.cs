@@ -53,7 +53,7 @@ namespace Javu2D {
         }
         /// <summary>
         /// OpenCL and the draw module are set up before Run; Run blocks until the window closes,
-        /// after which every state is unloaded and both collections cleared.
+        /// after which every state is unloaded, every transient aborted and both collections cleared.
         /// </summary>
         public void StartGame () {
             // The window made last holds the current GL context; draw in this game's own.
@@ -67,6 +67,9 @@ namespace Javu2D {
             States.ForEach ( item => { item.UnloadState (); } );
             States.Item.Clear ();
             States.ItemMap.Clear ();
+            Transients.ForEach ( item => { item.AbortState (); } );
+            Transients.Item.Clear ();
+            Transients.ItemMap.Clear ();
             GameEnd ();
         }
         public virtual void GameEnd () { }
@@ -147,7 +150,6 @@ namespace Javu2D {
         protected override void OnRenderFrame ( FrameEventArgs e ) {
             base.OnRenderFrame ( e );
             GL.Clear ( ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit );
-            base.OnRenderFrame ( e );
             GameRender ();
             // Only the topmost state draws.
             if ( States.HasItems ) States.Last.RenderState ();
