@@ -48,7 +48,7 @@ namespace Javu2D {
         }
         public bool HasItems {
             get {
-                return Item.Count > 0 ? true : false;
+                return Item.Count > 0;
             }
         }
         public void ForEach ( CollectionOperation<T> op ) {

@@ -49,7 +49,7 @@ namespace Javu2D {
         /// Window settings are read from the static fields at construction, so set them before
         /// creating the game.
         /// </summary>
-        public JavuGame () : base ( GameWindowW, GameWindowH, OpenTK.Graphics.GraphicsMode.Default, GameWindowTitle, GameWindowFullscreen == true ? GameWindowFlags.Fullscreen : GameWindowFlags.Default, DisplayDevice.AvailableDisplays [0], 2, 0, GraphicsContextFlags.Default ) {
+        public JavuGame () : base ( GameWindowW, GameWindowH, OpenTK.Graphics.GraphicsMode.Default, GameWindowTitle, GameWindowFullscreen ? GameWindowFlags.Fullscreen : GameWindowFlags.Default, DisplayDevice.AvailableDisplays [0], 2, 0, GraphicsContextFlags.Default ) {
         }
         /// <summary>
         /// OpenCL and the draw module are set up before Run; Run blocks until the window closes,

@@ -46,7 +46,7 @@ namespace Javu2D {
         }
         public void UpdateDataRange ( ref T[] data, int offset,bool block=false ) {
             // Offset is in elements of T within the GPU buffer; data is filled from index 0.
-            Compute.Queue.ReadFromBuffer<T> ( Buffer, ref data, block, ( long ) offset, ( long ) 0, ( long ) data.Length, null );
+            Compute.Queue.ReadFromBuffer<T> ( Buffer, ref data, block, offset, 0, data.Length, null );
         }
     }
 }

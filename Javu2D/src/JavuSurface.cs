@@ -118,7 +118,7 @@ namespace Javu2D {
             byte[] pixdata = new byte[w * h * 4];
             for ( int x = 0;x < w;x++ ) {
                 for ( int y = 0;y < h;y++ ) {
-                    int pos = y * ( w ) * 4 + x * 4;
+                    int pos = y * w * 4 + x * 4;
                     pixdata [pos] = ( byte ) ( Data [pos] * 255 );
                     pixdata [pos + 1] = ( byte ) ( Data [pos + 1] * 255 );
                     pixdata [pos + 2] = ( byte ) ( Data [pos + 2] * 255 );
