@@ -38,8 +38,7 @@ namespace Javu2D {
             T item = Item [index];
             Item.Remove ( item );
             foreach ( string id in ItemMap.Keys ) {
-                T loop = ItemMap [id];
-                if ( loop.Equals ( item ) ) {
+                if ( ItemMap [id].Equals ( item ) ) {
                     ItemMap.Remove ( id );
                     return item;
                 }

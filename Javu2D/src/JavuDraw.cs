@@ -69,9 +69,8 @@ namespace Javu2D {
       kCls.SetValueArgument ( 1, ( int ) FB.W );
       kCls.SetValueArgument ( 2, ( int ) FB.H );
       kCls.SetMemoryArgument ( 3, ClsCol.Buffer );
-      Cloo.ComputeEventList prevs = new ComputeEventList ();
       // Runs a global size of one work item, so the kernel itself covers the whole W x H buffer.
-      Compute.Queue.Execute ( kCls, null, new long[] { 1 }, null, prevs );
+      Compute.Queue.Execute ( kCls, null, new long[] { 1 }, null, new ComputeEventList () );
       FB.NeedsUpload = true;
       // Waits for the clear so the buffer is complete before later reads.
       Compute.Queue.Finish();

@@ -96,8 +96,7 @@ namespace Javu2D {
         /// update and sleep.
         /// </summary>
         public static void StopTransient ( string id ) {
-            JavuState st = Transients.Remove ( id );
-            st.AbortState ();
+            Transients.Remove ( id ).AbortState ();
         }
         /// <summary>
         /// The new state becomes the top, the only one updated and rendered each frame.
